@@ -48,6 +48,19 @@ public class FragmentumTests
         return go;
     }
 
+    // Points the plane activator, the sphere, the custom rotate point and the displace object at one object.
+    static Transform Aim(FragmentumController fr, DISPLACE_TYPE displace)
+    {
+        Transform point = new GameObject("Point").transform;
+        point.position = new Vector3(1, 2, 3);
+        fr.activatorType = ACTIVATOR_TYPE.Plane;
+        fr.activatorPlaneObject = fr.activatorSphereObject = fr.rotatePointObject = fr.displaceDirectionalObject = point;
+        fr.rotateType = ROTATE_TYPE.AroundCustomPoint;
+        fr.dispalceType = displace;
+        fr.bUseDirectionalObject = true;
+        return point;
+    }
+
     static void Close(Vector4 expected, Vector4 actual)
     {
         Assert.Equal(expected.x, actual.x, 4);
@@ -83,5 +96,38 @@ public class FragmentumTests
         }
         Assert.Equal(4, quad.vertexCount);
         Assert.Empty(quad.tangents);
+    }
+
+    [Fact]
+    public void Job10_HelperPreviewsInEditMode()
+    {
+        Application.isPlaying = false;
+        try
+        {
+            GameObject go = Fragmentable("Mobile", Quad());
+            FragmentumController fr = go.AddComponent<FragmentumController>();
+            go.AddComponent<FragmentumHelper>();
+            Transform point = Aim(fr, DISPLACE_TYPE.Radial);
+
+            go.SendMessage("Update");
+
+            Material shared = go.GetComponent<Renderer>().sharedMaterial;
+            Assert.Equal("Quad", go.GetComponent<MeshFilter>().sharedMesh.name);
+            Assert.Equal(new Vector4(1, 2, 3, 0), shared.GetVector("V_FR_ActivatorPlanePosition"));
+            Assert.Equal(new Vector4(0, 1, 0, 0), shared.GetVector("V_FR_RotateCustomPointNormal"));
+            Assert.Equal(new Vector4(1, 2, 3, 0), shared.GetVector("V_FR_DisplaceDirectionObjectPosition"));
+
+            fr.bGloblaControl = true;
+            fr.activatorType = ACTIVATOR_TYPE.Sphere;
+            fr.dispalceType = DISPLACE_TYPE.Directional;
+            point.position = new Vector3(4, 5, 6);
+            go.SendMessage("Update");
+
+            Assert.Equal(new Vector4(4, 5, 6, 1), Shader.GetGlobalVector("V_FR_ActivatorSphereObject_Global"));
+            Assert.Equal(new Vector4(4, 5, 6, 0), Shader.GetGlobalVector("V_FR_RotateCustomPointPosition_Global"));
+            // The renderer's bounds centre is (0.5, 0.5, 0).
+            Assert.Equal(new Vector4(3.5f, 4.5f, 6, 0), Shader.GetGlobalVector("V_FR_DisplaceDirectionObjectPosition_Global"));
+        }
+        finally { Application.isPlaying = true; }
     }
 }

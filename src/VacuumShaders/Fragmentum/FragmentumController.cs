@@ -707,7 +707,8 @@ namespace VacuumShaders.Fragmentum
         #region function GetMaterial()
         public Material GetMaterial()
         {
-            return material;
+            // Out of play mode Awake never runs, so the shared material stands in for the instance.
+            return material ? material : GetComponent<Renderer>().sharedMaterial;
         }
 
         #endregion
