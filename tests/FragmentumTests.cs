@@ -173,6 +173,10 @@ public class FragmentumTests
             Vector2[] lightmapUVs = Data<Vector2>(dx11.GetComponent<Renderer>().sharedMaterial, "buf_UV2", 8);
             Assert.Equal(new Vector2(1, 1), lightmapUVs[2]);
             Assert.Equal(new Vector2(0, 1), lightmapUVs[5]);
+
+            GameObject bare = Fragmentable("Mobile", Quad(normalsAndUVs: false));
+            bare.AddComponent<FragmentumController>();
+            Assert.All(bare.GetComponent<MeshFilter>().sharedMesh.uv2, uv => Assert.Equal(new Vector2(), uv));
         }
         finally { LightmapSettings.lightmaps = new LightmapData[0]; }
     }

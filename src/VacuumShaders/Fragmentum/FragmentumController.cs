@@ -436,10 +436,11 @@ namespace VacuumShaders.Fragmentum
             // generate Lightmap UVs
             if (bGenerateLightmap)
             {
-                // If the source has no lightmap UVs, the primary UV set is used instead.
+                // If the source has no lightmap UVs, the primary UV set is used instead, and
+                // without either they stay at zero.
                 if (a_UVs2.Length == 0)
                 {
-                    a_UVs2 = origMesh.uv;
+                    a_UVs2 = bIsUvOk ? origMesh.uv : new Vector2[origMesh.vertexCount];
                 }
 
                 for (int i = 0; i < size; i++)
