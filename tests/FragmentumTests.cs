@@ -334,10 +334,14 @@ public class FragmentumTests
             ComputeBuffer[] buffers = new[] { "buf_Center", "buf_Normal", "buf_RandomVector", "buf_UV", "buf_UV2" }.Select(material.GetBuffer).ToArray();
             Assert.All(buffers, b => Assert.True(b.IsValid()));
 
+            Mesh mesh = go.GetComponent<MeshFilter>().sharedMesh;
+
             Object.Destroy(go);
 
             Assert.All(buffers, b => Assert.False(b.IsValid()));
             Assert.False(material.IsKeywordEnabled("V_FR_EDITOR_OFF"));
+            Assert.False(material);
+            Assert.False(mesh);
         }
         finally { LightmapSettings.lightmaps = new LightmapData[0]; }
     }

@@ -232,6 +232,10 @@ namespace VacuumShaders.Fragmentum
                 material.DisableKeyword("V_FR_EDITOR_OFF");
 
             ReleaseBuffers();
+
+            // The material instance and the fragment mesh belong to this component alone.
+            Destroy(material);
+            Destroy(newMesh);
         }
 
         #endregion
