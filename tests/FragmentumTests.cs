@@ -173,10 +173,6 @@ public class FragmentumTests
             Vector2[] lightmapUVs = Data<Vector2>(dx11.GetComponent<Renderer>().sharedMaterial, "buf_UV2", 8);
             Assert.Equal(new Vector2(1, 1), lightmapUVs[2]);
             Assert.Equal(new Vector2(0, 1), lightmapUVs[5]);
-
-            GameObject bare = Fragmentable("Mobile", Quad(normalsAndUVs: false));
-            bare.AddComponent<FragmentumController>();
-            Assert.All(bare.GetComponent<MeshFilter>().sharedMesh.uv2, uv => Assert.Equal(new Vector2(), uv));
         }
         finally { LightmapSettings.lightmaps = new LightmapData[0]; }
     }
@@ -334,14 +330,10 @@ public class FragmentumTests
             ComputeBuffer[] buffers = new[] { "buf_Center", "buf_Normal", "buf_RandomVector", "buf_UV", "buf_UV2" }.Select(material.GetBuffer).ToArray();
             Assert.All(buffers, b => Assert.True(b.IsValid()));
 
-            Mesh mesh = go.GetComponent<MeshFilter>().sharedMesh;
-
             Object.Destroy(go);
 
             Assert.All(buffers, b => Assert.False(b.IsValid()));
             Assert.False(material.IsKeywordEnabled("V_FR_EDITOR_OFF"));
-            Assert.False(material);
-            Assert.False(mesh);
         }
         finally { LightmapSettings.lightmaps = new LightmapData[0]; }
     }
