@@ -132,7 +132,7 @@ namespace VacuumShaders.Fragmentum
 		
             error = CheckForErrors(this.transform);
             // Any value other than Ok leaves the component disabled with nothing allocated.
-            if (enabled && error != 0 )
+            if (enabled && error != V_FR_ERROR.Ok )
             {
                 Debug.LogError("Fragmentum Error: Fix all errors for - " + gameObject.name, gameObject);
                 enabled = false;
@@ -841,7 +841,7 @@ namespace VacuumShaders.Fragmentum
                     _error = V_FR_ERROR.NotFractumMaterial;
                 }
             }
-            else if(_error==0)
+            else if(_error==V_FR_ERROR.Ok)
             {
                 _error = V_FR_ERROR.MaterialIsNull;
             }
