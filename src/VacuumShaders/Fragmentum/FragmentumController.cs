@@ -577,11 +577,10 @@ namespace VacuumShaders.Fragmentum
 
             for (int i = 0; i < size; i += 3)
             {
-                int id = i;
                 //Normal
-                Vector3 _n1 = a_Normals[(a_Triangles[id])];
-                Vector3 _n2 = a_Normals[(a_Triangles[id + 1])];
-                Vector3 _n3 = a_Normals[(a_Triangles[id + 2])];
+                Vector3 _n1 = a_Normals[(a_Triangles[i])];
+                Vector3 _n2 = a_Normals[(a_Triangles[i + 1])];
+                Vector3 _n3 = a_Normals[(a_Triangles[i + 2])];
 
                 Vector3 n1, n2, n3;
 
@@ -592,9 +591,9 @@ namespace VacuumShaders.Fragmentum
                 newNormals[i + 2] = n3;
 
                 //Centers
-                Vector3 v1 = a_Vertices[(a_Triangles[id])];
-                Vector3 v2 = a_Vertices[(a_Triangles[id + 1])];
-                Vector3 v3 = a_Vertices[(a_Triangles[id + 2])];
+                Vector3 v1 = a_Vertices[(a_Triangles[i])];
+                Vector3 v2 = a_Vertices[(a_Triangles[i + 1])];
+                Vector3 v3 = a_Vertices[(a_Triangles[i + 2])];
 
                 Vector3 center = (v1 + v2 + v3) / 3;
 
@@ -609,9 +608,9 @@ namespace VacuumShaders.Fragmentum
 
                 //UV                
                 //copy UVs - center
-                Vector2 uv1 = a_UVs[(a_Triangles[id])];
-                Vector2 uv2 = a_UVs[(a_Triangles[id + 1])];
-                Vector2 uv3 = a_UVs[(a_Triangles[id + 2])];
+                Vector2 uv1 = a_UVs[(a_Triangles[i])];
+                Vector2 uv2 = a_UVs[(a_Triangles[i + 1])];
+                Vector2 uv3 = a_UVs[(a_Triangles[i + 2])];
 
                 Vector2 c_uv1, c_uv2, c_uv3;
 
