@@ -666,10 +666,10 @@ namespace VacuumShaders.Fragmentum
 
                 newUVs[i] = new Vector2(cox, i / devider);
                 newUVs[i + 1].x = newUVs[i].x;
-                newUVs[i + 1].y = ((float)i + 1) / devider;
+                newUVs[i + 1].y = (i + 1) / devider;
 
                 newUVs[i + 2].x = newUVs[i].x;
-                newUVs[i + 2].y = ((float)i + 2) / devider;
+                newUVs[i + 2].y = (i + 2) / devider;
             }
 
             newMesh.uv2 = newUVs;
