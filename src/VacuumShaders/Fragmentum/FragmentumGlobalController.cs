@@ -12,7 +12,7 @@ namespace VacuumShaders.Fragmentum
 
 		private float currentValue;
 		
-		private static FragmentumGlobalController get;
+		private static FragmentumGlobalController instance;
 
 		//===========================================
 		#endregion
@@ -26,9 +26,9 @@ namespace VacuumShaders.Fragmentum
 		{
 			// Only the first instance registers; later ones log an error but still write the
 			// global value.
-			if(get==null)
+			if(instance==null)
 			{
-				get=this;
+				instance=this;
 			}
 			else
 			{
