@@ -444,7 +444,7 @@ namespace VacuumShaders.Fragmentum
                 // without either they stay at zero.
                 if (a_UVs2.Length == 0)
                 {
-                    a_UVs2 = bIsUvOk ? origMesh.uv : new Vector2[origMesh.vertexCount];
+                    a_UVs2 = bIsUvOk ? a_UVs : new Vector2[origMesh.vertexCount];
                 }
 
                 for (int i = 0; i < size; i++)
